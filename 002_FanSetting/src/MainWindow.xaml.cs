@@ -787,6 +787,8 @@ namespace FanSetting
         /// </summary>
         private void ExportConfiguration(string sExportFile)
         {
+            TextWriter tww = null;
+
             try
             {
                 if (File.Exists(sExportFile))
@@ -794,7 +796,7 @@ namespace FanSetting
                     File.Delete(sExportFile);
                 }
 
-                TextWriter tww = new StreamWriter(sExportFile);
+                tww = new StreamWriter(sExportFile);
                 if (mCurrentFan == FanTypeName.CPU)
                 {
                     tww.WriteLine("FanCPUT1Percentage:" + txtFanCPUT1.Text);
@@ -818,22 +820,39 @@ namespace FanSetting
             }
             catch (Exception ex)
             {
+                if (tww != null)
+                {
+                    tww.Close();
+                }
                 ShowPopupMessageWindow(ex.Message);
             }
         }
 
         /// <summary>
-        /// Import fills only the step Text of any step key it finds. Slider, mode and base lines in
-        /// the file are ignored, and nothing is written to the firmware. The imported values count
-        /// as edits until OK accepts them and Apply saves them.
+        /// Import fills only the step Text of the open fan's step keys it finds, and the other
+        /// fan's boxes keep their text. Slider, mode and base lines in the file are ignored, and
+        /// nothing is written to the firmware. The imported values count as edits until OK accepts
+        /// them and Apply saves them.
         /// </summary>
         private void ImportConfiguration(string sImportFile)
         {
             try
             {
+                // The other fan's boxes are put back as they were, so a one-fan import or Default
+                // leaves them alone.
+                TextBox[] otherFanBoxes = (mCurrentFan == FanTypeName.CPU)
+                    ? new TextBox[] { txtFanVGAT1, txtFanVGAT2, txtFanVGAT3, txtFanVGAT4, txtFanVGAT5, txtFanVGAT6 }
+                    : new TextBox[] { txtFanCPUT1, txtFanCPUT2, txtFanCPUT3, txtFanCPUT4, txtFanCPUT5, txtFanCPUT6 };
+                string[] otherFanTexts = otherFanBoxes.Select(box => box.Text).ToArray();
+
                 // The call also clears mAdvancedModeSettingNeedToApply. The next OK sets it again
                 // only if the boxes then differ from their Tags.
                 UpdateGlobalVariablesAndUI(sImportFile, true);
+
+                for (int i = 0; i < otherFanBoxes.Length; i++)
+                {
+                    otherFanBoxes[i].Text = otherFanTexts[i];
+                }
             }
             catch (Exception ex)
             {
@@ -1906,16 +1925,15 @@ namespace FanSetting
                     }
                     else if (sFirst[0].ToLower() == "FanCPUSimpleModeValue".ToLower() && !bFromImportFile)
                     {
-                        // Tag keeps the saved percentage as an int for NeedToApply to compare
-                        // against. This value is read as an integer here, but RestoreModeTo reads
-                        // it as a double, so a saved value with a fraction reads here as 0.
-                        sliderCPU.Value = ConvertInt32(sFirst[1]);
-                        sliderCPU.Tag = ConvertInt32(sFirst[1]);
+                        // Tag keeps the saved percentage for NeedToApply to compare against. It
+                        // is read as a double, as RestoreModeTo reads it, so a fraction is kept.
+                        sliderCPU.Value = ConvertDouble(sFirst[1]);
+                        sliderCPU.Tag = ConvertDouble(sFirst[1]);
                     }
                     else if (sFirst[0].ToLower() == "FanVGASimpleModeValue".ToLower() && !bFromImportFile)
                     {
-                        sliderVGA.Value = ConvertInt32(sFirst[1]);
-                        sliderVGA.Tag = ConvertInt32(sFirst[1]);
+                        sliderVGA.Value = ConvertDouble(sFirst[1]);
+                        sliderVGA.Tag = ConvertDouble(sFirst[1]);
                     }
                     else if (sFirst[0].ToLower() == "FanCPUCurrentMode".ToLower() && !bFromImportFile)
                     {
@@ -2078,6 +2096,8 @@ namespace FanSetting
         /// </summary>
         private void UpdateUserConfigurationFile()
         {
+            TextWriter tww = null;
+
             try
             {
                 if (File.Exists(m_sUserFanSpeedConfigurationFile))
@@ -2085,7 +2105,7 @@ namespace FanSetting
                     File.Delete(m_sUserFanSpeedConfigurationFile);
                 }
 
-                TextWriter tww = new StreamWriter(m_sUserFanSpeedConfigurationFile);
+                tww = new StreamWriter(m_sUserFanSpeedConfigurationFile);
 
                 tww.WriteLine("FanCPUT1Percentage:" + txtFanCPUT1.Text);
                 tww.WriteLine("FanCPUT2Percentage:" + txtFanCPUT2.Text);
@@ -2166,6 +2186,11 @@ namespace FanSetting
             }
             catch (Exception ex)
             {
+                // The file is closed on a failed read or write too, so it is not left locked.
+                if (tww != null)
+                {
+                    tww.Close();
+                }
                 ShowPopupMessageWindow(ex.Message);
             }
         }
@@ -3100,8 +3125,8 @@ namespace FanSetting
         }
 
         /// <summary>
-        /// Loads the factory values into the Text of all twelve step boxes, not only the open
-        /// fan's. Tags and the firmware are unchanged.
+        /// Loads the factory values into the Text of the open fan's six step boxes. Tags and the
+        /// firmware are unchanged.
         /// </summary>
         private void Default_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
