@@ -355,12 +355,13 @@ namespace SilentOptionCleaner
             {
                 //Update Thermal Table
                 iT = 0;       
-                ModelRetriever = new ManagementObjectSearcher("root\\WMI","SELECT * FROM PELRAVEL_CPU");
                 
                 // iT counts instances in the order WMI enumerates them. Only positions 11 to 16
                 // are written, so this depends on that order staying the same. With fewer than 12
                 // instances nothing is written, yet the method still returns true.
-                foreach (ManagementObject obj in ModelRetriever.Get())
+                using (ModelRetriever = new ManagementObjectSearcher("root\\WMI","SELECT * FROM PELRAVEL_CPU"))
+                using (ManagementObjectCollection cpuInstances = ModelRetriever.Get())
+                foreach (ManagementObject obj in cpuInstances)
                 {
                     switch(iT)
                     {
@@ -399,9 +400,10 @@ namespace SilentOptionCleaner
                 // The VGA pass restarts the count at zero because its instances are enumerated
                 // separately from the CPU ones.
                 iT = 0;       
-                ModelRetriever = new ManagementObjectSearcher("root\\WMI","SELECT * FROM PELRAVEL_VGA");
                 
-                foreach (ManagementObject obj in ModelRetriever.Get())
+                using (ModelRetriever = new ManagementObjectSearcher("root\\WMI","SELECT * FROM PELRAVEL_VGA"))
+                using (ManagementObjectCollection vgaInstances = ModelRetriever.Get())
+                foreach (ManagementObject obj in vgaInstances)
                 {
                     switch(iT)
                     {
