@@ -284,16 +284,16 @@ namespace SilentOptionCleaner
                 // This file sits under the machine-wide data folder, while the fan speed file
                 // below is under the current user's roaming folder. A missing file is skipped, not
                 // treated as an error.
-                string filePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "\\PELRAVEL\\application.txt";
-                if (File.Exists(filePath))
+                string applicationFilePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "\\PELRAVEL\\application.txt";
+                if (File.Exists(applicationFilePath))
                 {
-                    File.Delete(filePath);
+                    File.Delete(applicationFilePath);
                 }
 
-                string filePath0 = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\PELRAVEL\\fanspeed.txt";
-                if (File.Exists(filePath0))
+                string fanSpeedFilePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\PELRAVEL\\fanspeed.txt";
+                if (File.Exists(fanSpeedFilePath))
                 {
-                    File.Delete(filePath0);
+                    File.Delete(fanSpeedFilePath);
                 }
 
                 return true;
@@ -326,7 +326,6 @@ namespace SilentOptionCleaner
 
             int iT = 0;
             ModelThermalTable HitTable;
-            bool bHit;
 
             //Decide Thermal Table to be shown
             HitTable = new ModelThermalTable();
@@ -339,10 +338,6 @@ namespace SilentOptionCleaner
                     HitTable = TempTable;
                     break;
                 }
-            }
-
-            unchecked{
-                bHit = true;
             }
 
             //Failed to find the model in the table
@@ -437,7 +432,7 @@ namespace SilentOptionCleaner
                     iT++;
                 }
 
-                return bHit;
+                return true;
             }
             catch (Exception)
             {			
@@ -628,67 +623,67 @@ namespace SilentOptionCleaner
             mModelThermalTable = new List<ModelThermalTable>();
 
             //Add 16GF table
-            ModelThermalTable SixFoursCPUTbl;
-            SixFoursCPUTbl = new ModelThermalTable();
-            SixFoursCPUTbl.sModel = "16GF";
-            SixFoursCPUTbl.CPU = new int[6];
-            SixFoursCPUTbl.VGA = new int[6];
-            SixFoursCPUTbl.CPU[0] = 0x30;
-            SixFoursCPUTbl.CPU[1] = 0x32;
-            SixFoursCPUTbl.CPU[2] = 0x37;
-            SixFoursCPUTbl.CPU[3] = 0x3E;
-            SixFoursCPUTbl.CPU[4] = 0x44;
-            SixFoursCPUTbl.CPU[5] = 0x4B;
+            ModelThermalTable Table16GF;
+            Table16GF = new ModelThermalTable();
+            Table16GF.sModel = "16GF";
+            Table16GF.CPU = new int[6];
+            Table16GF.VGA = new int[6];
+            Table16GF.CPU[0] = 0x30;
+            Table16GF.CPU[1] = 0x32;
+            Table16GF.CPU[2] = 0x37;
+            Table16GF.CPU[3] = 0x3E;
+            Table16GF.CPU[4] = 0x44;
+            Table16GF.CPU[5] = 0x4B;
 
-            SixFoursCPUTbl.VGA[0] = 0x30;
-            SixFoursCPUTbl.VGA[1] = 0x32;
-            SixFoursCPUTbl.VGA[2] = 0x37;
-            SixFoursCPUTbl.VGA[3] = 0x3E;
-            SixFoursCPUTbl.VGA[4] = 0x44;
-            SixFoursCPUTbl.VGA[5] = 0x4B;
-            mModelThermalTable.Add(SixFoursCPUTbl);
+            Table16GF.VGA[0] = 0x30;
+            Table16GF.VGA[1] = 0x32;
+            Table16GF.VGA[2] = 0x37;
+            Table16GF.VGA[3] = 0x3E;
+            Table16GF.VGA[4] = 0x44;
+            Table16GF.VGA[5] = 0x4B;
+            mModelThermalTable.Add(Table16GF);
 
             //Add 16H5 table
-            ModelThermalTable SixFiveFivesCPUTbl;
-            SixFiveFivesCPUTbl = new ModelThermalTable();
-            SixFiveFivesCPUTbl.sModel = "16H5";
-            SixFiveFivesCPUTbl.CPU = new int[6];
-            SixFiveFivesCPUTbl.VGA = new int[6];
-            SixFiveFivesCPUTbl.CPU[0] = 0x30;
-            SixFiveFivesCPUTbl.CPU[1] = 0x37;
-            SixFiveFivesCPUTbl.CPU[2] = 0x3e;
-            SixFiveFivesCPUTbl.CPU[3] = 0x45;
-            SixFiveFivesCPUTbl.CPU[4] = 0x4C;
-            SixFiveFivesCPUTbl.CPU[5] = 0x54;
+            ModelThermalTable Table16H5;
+            Table16H5 = new ModelThermalTable();
+            Table16H5.sModel = "16H5";
+            Table16H5.CPU = new int[6];
+            Table16H5.VGA = new int[6];
+            Table16H5.CPU[0] = 0x30;
+            Table16H5.CPU[1] = 0x37;
+            Table16H5.CPU[2] = 0x3e;
+            Table16H5.CPU[3] = 0x45;
+            Table16H5.CPU[4] = 0x4C;
+            Table16H5.CPU[5] = 0x54;
 
-            SixFiveFivesCPUTbl.VGA[0] = 0x30;
-            SixFiveFivesCPUTbl.VGA[1] = 0x3B;
-            SixFiveFivesCPUTbl.VGA[2] = 0x46;
-            SixFiveFivesCPUTbl.VGA[3] = 0x54;
-            SixFiveFivesCPUTbl.VGA[4] = 0x5B;
-            SixFiveFivesCPUTbl.VGA[5] = 0x5B;
-            mModelThermalTable.Add(SixFiveFivesCPUTbl);
+            Table16H5.VGA[0] = 0x30;
+            Table16H5.VGA[1] = 0x3B;
+            Table16H5.VGA[2] = 0x46;
+            Table16H5.VGA[3] = 0x54;
+            Table16H5.VGA[4] = 0x5B;
+            Table16H5.VGA[5] = 0x5B;
+            mModelThermalTable.Add(Table16H5);
             
             //Add 1781 table
-            ModelThermalTable SevenEightEightOneCPUTbl;
-            SevenEightEightOneCPUTbl = new ModelThermalTable();
-            SevenEightEightOneCPUTbl.sModel = "1781";
-            SevenEightEightOneCPUTbl.CPU = new int[6];
-            SevenEightEightOneCPUTbl.VGA = new int[6];
-            SevenEightEightOneCPUTbl.CPU[0] = 0x1A;
-            SevenEightEightOneCPUTbl.CPU[1] = 0x1D;
-            SevenEightEightOneCPUTbl.CPU[2] = 0x22;
-            SevenEightEightOneCPUTbl.CPU[3] = 0x27;
-            SevenEightEightOneCPUTbl.CPU[4] = 0x2B;
-            SevenEightEightOneCPUTbl.CPU[5] = 0x2F;
+            ModelThermalTable Table1781;
+            Table1781 = new ModelThermalTable();
+            Table1781.sModel = "1781";
+            Table1781.CPU = new int[6];
+            Table1781.VGA = new int[6];
+            Table1781.CPU[0] = 0x1A;
+            Table1781.CPU[1] = 0x1D;
+            Table1781.CPU[2] = 0x22;
+            Table1781.CPU[3] = 0x27;
+            Table1781.CPU[4] = 0x2B;
+            Table1781.CPU[5] = 0x2F;
 
-            SevenEightEightOneCPUTbl.VGA[0] = 0x12;
-            SevenEightEightOneCPUTbl.VGA[1] = 0x27;
-            SevenEightEightOneCPUTbl.VGA[2] = 0x2B;
-            SevenEightEightOneCPUTbl.VGA[3] = 0x2F;
-            SevenEightEightOneCPUTbl.VGA[4] = 0x34;
-            SevenEightEightOneCPUTbl.VGA[5] = 0x3B;
-            mModelThermalTable.Add(SevenEightEightOneCPUTbl);
+            Table1781.VGA[0] = 0x12;
+            Table1781.VGA[1] = 0x27;
+            Table1781.VGA[2] = 0x2B;
+            Table1781.VGA[3] = 0x2F;
+            Table1781.VGA[4] = 0x34;
+            Table1781.VGA[5] = 0x3B;
+            mModelThermalTable.Add(Table1781);
         }
 
         /// <summary>
@@ -701,7 +696,7 @@ namespace SilentOptionCleaner
             {
                 string sVersion;
                 sVersion = "Version :";
-                sVersion += ((this.GetType()).Assembly).GetName().Version.ToString();
+                sVersion += this.GetType().Assembly.GetName().Version.ToString();
                 System.Windows.MessageBox.Show(sVersion, "Silent Option Cleaner", MessageBoxButton.OK, MessageBoxImage.Information);
                 e.Handled = true;
             }
