@@ -452,7 +452,7 @@ namespace FanSetting
 
         /// <summary>
         /// Screen bounds are in device pixels and SystemParameters in device-independent units, so
-        /// WidthRadio is the display scale and the result reduces to 1150 * PrimaryScreenWidth /
+        /// WidthRatio is the display scale and the result reduces to 1150 * PrimaryScreenWidth /
         /// 1920 (and 535 * PrimaryScreenHeight / 1080 for height). The window therefore always
         /// covers the same share of the screen. Example: 1920x1080 at 100 % gives 1150 x 535. The
         /// same screen at 150 % gives about 766.7 x 356.7 units, which is again 1150 x 535 pixels.
@@ -462,8 +462,8 @@ namespace FanSetting
         {
             double screenHeight, screenWidth, testWidth, testHeight, dWidth, dHeight;
 
-            double WidthRadio;
-            double HeightRadio;
+            double WidthRatio;
+            double HeightRatio;
             double dFinalWidth;
             double dFinalHeight;
 
@@ -475,11 +475,11 @@ namespace FanSetting
             testWidth =System.Windows.SystemParameters.PrimaryScreenWidth;
             testHeight = System.Windows.SystemParameters.PrimaryScreenHeight;
 
-            WidthRadio = screenWidth / testWidth;
-            HeightRadio = screenHeight / testHeight;
+            WidthRatio = screenWidth / testWidth;
+            HeightRatio = screenHeight / testHeight;
 
-            dFinalWidth = 1150d * (screenWidth / 1920d) / WidthRadio * 1.0;
-            dFinalHeight = 535d * (screenHeight / 1080d) / HeightRadio * 1.0;
+            dFinalWidth = 1150d * (screenWidth / 1920d) / WidthRatio * 1.0;
+            dFinalHeight = 535d * (screenHeight / 1080d) / HeightRatio * 1.0;
 
             // Both sizes are set together, and only when either one differs.
             if (dFinalWidth != Width || dFinalHeight != Height)
@@ -976,11 +976,11 @@ namespace FanSetting
 
             try
             {
-                ManagementObjectSearcher mos1 = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM PELRAVEL_CPU");
-                ManagementObjectSearcher mos2 = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM PELRAVEL_VGA");
+                ManagementObjectSearcher cpuSearcher = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM PELRAVEL_CPU");
+                ManagementObjectSearcher vgaSearcher = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM PELRAVEL_VGA");
                 int index = 0;
 
-                foreach (ManagementObject mo in mos1.Get())
+                foreach (ManagementObject mo in cpuSearcher.Get())
                 {
                     switch (index)
                     {
@@ -1008,7 +1008,7 @@ namespace FanSetting
 
                 index = 0;
 
-                foreach (ManagementObject mo in mos2.Get())
+                foreach (ManagementObject mo in vgaSearcher.Get())
                 {
                     switch (index)
                     {
@@ -1299,35 +1299,35 @@ namespace FanSetting
                     // Only the part after the first colon is used, and keys compare
                     // case-insensitively. A matching key with no colon throws
                     // IndexOutOfRangeException, which is not caught in this method.
-                    string[] sFirst = line.Split(':');
+                    string[] sKeyValue = line.Split(':');
 
-                    if (sFirst[0].ToLower() == "FanCPUT1Percentage".ToLower())
+                    if (sKeyValue[0].ToLower() == "FanCPUT1Percentage".ToLower())
                     {
-                        DefinedCPUFanSpeed[0] = ConvertInt32(sFirst[1]);
+                        DefinedCPUFanSpeed[0] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT2Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT2Percentage".ToLower())
                     {
-                        DefinedCPUFanSpeed[1] = ConvertInt32(sFirst[1]);
+                        DefinedCPUFanSpeed[1] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT3Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT3Percentage".ToLower())
                     {
-                        DefinedCPUFanSpeed[2] = ConvertInt32(sFirst[1]);
+                        DefinedCPUFanSpeed[2] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT4Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT4Percentage".ToLower())
                     {
-                        DefinedCPUFanSpeed[3] = ConvertInt32(sFirst[1]);
+                        DefinedCPUFanSpeed[3] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT5Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT5Percentage".ToLower())
                     {
-                        DefinedCPUFanSpeed[4] = ConvertInt32(sFirst[1]);
+                        DefinedCPUFanSpeed[4] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT6Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT6Percentage".ToLower())
                     {
-                        DefinedCPUFanSpeed[5] = ConvertInt32(sFirst[1]);
+                        DefinedCPUFanSpeed[5] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUSimpleModeValue".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUSimpleModeValue".ToLower())
                     {
-                        dCPUSimpleValue = ConvertDouble(sFirst[1]);
+                        dCPUSimpleValue = ConvertDouble(sKeyValue[1]);
                     }
                 }
 
@@ -1422,35 +1422,35 @@ namespace FanSetting
 
                 foreach (string line in lines)
                 {
-                    string[] sFirst = line.Split(':');
+                    string[] sKeyValue = line.Split(':');
 
-                    if (sFirst[0].ToLower() == "FanVGAT1Percentage".ToLower())
+                    if (sKeyValue[0].ToLower() == "FanVGAT1Percentage".ToLower())
                     {
-                        DefinedVGAFanSpeed[0] = ConvertInt32(sFirst[1]);
+                        DefinedVGAFanSpeed[0] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT2Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT2Percentage".ToLower())
                     {
-                        DefinedVGAFanSpeed[1] = ConvertInt32(sFirst[1]);
+                        DefinedVGAFanSpeed[1] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT3Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT3Percentage".ToLower())
                     {
-                        DefinedVGAFanSpeed[2] = ConvertInt32(sFirst[1]);
+                        DefinedVGAFanSpeed[2] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT4Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT4Percentage".ToLower())
                     {
-                        DefinedVGAFanSpeed[3] = ConvertInt32(sFirst[1]);
+                        DefinedVGAFanSpeed[3] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT5Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT5Percentage".ToLower())
                     {
-                        DefinedVGAFanSpeed[4] = ConvertInt32(sFirst[1]);
+                        DefinedVGAFanSpeed[4] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT6Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT6Percentage".ToLower())
                     {
-                        DefinedVGAFanSpeed[5] = ConvertInt32(sFirst[1]);
+                        DefinedVGAFanSpeed[5] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGASimpleModeValue".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGASimpleModeValue".ToLower())
                     {
-                        dVGASimpleValue = ConvertDouble(sFirst[1]);
+                        dVGASimpleValue = ConvertDouble(sKeyValue[1]);
                     }
                 }
                 
@@ -1823,123 +1823,123 @@ namespace FanSetting
 
                 foreach (string line in lines)
                 {
-                    string[] sFirst = line.Split(':');
+                    string[] sKeyValue = line.Split(':');
 
-                    if (sFirst[0].ToLower() == "FanCPUT1Percentage".ToLower())
+                    if (sKeyValue[0].ToLower() == "FanCPUT1Percentage".ToLower())
                     {
-                        txtFanCPUT1.Text = sFirst[1];
+                        txtFanCPUT1.Text = sKeyValue[1];
                         // Tag records the accepted value. Leaving it unset on import lets OK and
                         // Cancel treat the imported text as an edit.
                         if (!bFromImportFile)
                         {
-                            txtFanCPUT1.Tag = sFirst[1];
+                            txtFanCPUT1.Tag = sKeyValue[1];
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT2Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT2Percentage".ToLower())
                     {
-                        txtFanCPUT2.Text = sFirst[1];
+                        txtFanCPUT2.Text = sKeyValue[1];
                         if (!bFromImportFile)
                         {
-                            txtFanCPUT2.Tag = sFirst[1];
+                            txtFanCPUT2.Tag = sKeyValue[1];
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT3Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT3Percentage".ToLower())
                     {
-                        txtFanCPUT3.Text = sFirst[1];
+                        txtFanCPUT3.Text = sKeyValue[1];
                         if (!bFromImportFile)
                         {
-                            txtFanCPUT3.Tag = sFirst[1];
+                            txtFanCPUT3.Tag = sKeyValue[1];
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT4Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT4Percentage".ToLower())
                     {
-                        txtFanCPUT4.Text = sFirst[1];
+                        txtFanCPUT4.Text = sKeyValue[1];
                         if (!bFromImportFile)
                         {
-                            txtFanCPUT4.Tag = sFirst[1];
+                            txtFanCPUT4.Tag = sKeyValue[1];
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT5Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT5Percentage".ToLower())
                     {
-                        txtFanCPUT5.Text = sFirst[1];
+                        txtFanCPUT5.Text = sKeyValue[1];
                         if (!bFromImportFile)
                         {
-                            txtFanCPUT5.Tag = sFirst[1];
+                            txtFanCPUT5.Tag = sKeyValue[1];
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT6Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT6Percentage".ToLower())
                     {
-                        txtFanCPUT6.Text = sFirst[1];
+                        txtFanCPUT6.Text = sKeyValue[1];
                         if (!bFromImportFile)
                         {
-                            txtFanCPUT6.Tag = sFirst[1];
+                            txtFanCPUT6.Tag = sKeyValue[1];
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT1Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT1Percentage".ToLower())
                     {
-                        txtFanVGAT1.Text = sFirst[1];
+                        txtFanVGAT1.Text = sKeyValue[1];
                         if (!bFromImportFile)
                         {
-                            txtFanVGAT1.Tag = sFirst[1];
+                            txtFanVGAT1.Tag = sKeyValue[1];
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT2Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT2Percentage".ToLower())
                     {
-                        txtFanVGAT2.Text = sFirst[1];
+                        txtFanVGAT2.Text = sKeyValue[1];
                         if (!bFromImportFile)
                         {
-                            txtFanVGAT2.Tag = sFirst[1];
+                            txtFanVGAT2.Tag = sKeyValue[1];
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT3Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT3Percentage".ToLower())
                     {
-                        txtFanVGAT3.Text = sFirst[1];
+                        txtFanVGAT3.Text = sKeyValue[1];
                         if (!bFromImportFile)
                         {
-                            txtFanVGAT3.Tag = sFirst[1];
+                            txtFanVGAT3.Tag = sKeyValue[1];
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT4Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT4Percentage".ToLower())
                     {
-                        txtFanVGAT4.Text = sFirst[1];
+                        txtFanVGAT4.Text = sKeyValue[1];
                         if (!bFromImportFile)
                         {
-                            txtFanVGAT4.Tag = sFirst[1];
+                            txtFanVGAT4.Tag = sKeyValue[1];
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT5Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT5Percentage".ToLower())
                     {
-                        txtFanVGAT5.Text = sFirst[1];
+                        txtFanVGAT5.Text = sKeyValue[1];
                         if (!bFromImportFile)
                         {
-                            txtFanVGAT5.Tag = sFirst[1];
+                            txtFanVGAT5.Tag = sKeyValue[1];
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT6Percentage".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT6Percentage".ToLower())
                     {
-                        txtFanVGAT6.Text = sFirst[1];
+                        txtFanVGAT6.Text = sKeyValue[1];
                         if (!bFromImportFile)
                         {
-                            txtFanVGAT6.Tag = sFirst[1];
+                            txtFanVGAT6.Tag = sKeyValue[1];
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUSimpleModeValue".ToLower() && !bFromImportFile)
+                    else if (sKeyValue[0].ToLower() == "FanCPUSimpleModeValue".ToLower() && !bFromImportFile)
                     {
                         // Tag keeps the saved percentage for NeedToApply to compare against. It
                         // is read as a double, as RestoreModeTo reads it, so a fraction is kept.
-                        sliderCPU.Value = ConvertDouble(sFirst[1]);
-                        sliderCPU.Tag = ConvertDouble(sFirst[1]);
+                        sliderCPU.Value = ConvertDouble(sKeyValue[1]);
+                        sliderCPU.Tag = ConvertDouble(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGASimpleModeValue".ToLower() && !bFromImportFile)
+                    else if (sKeyValue[0].ToLower() == "FanVGASimpleModeValue".ToLower() && !bFromImportFile)
                     {
-                        sliderVGA.Value = ConvertDouble(sFirst[1]);
-                        sliderVGA.Tag = ConvertDouble(sFirst[1]);
+                        sliderVGA.Value = ConvertDouble(sKeyValue[1]);
+                        sliderVGA.Tag = ConvertDouble(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUCurrentMode".ToLower() && !bFromImportFile)
+                    else if (sKeyValue[0].ToLower() == "FanCPUCurrentMode".ToLower() && !bFromImportFile)
                     {
                         // Any value containing "simple" selects simple mode. Anything else,
                         // including an empty value, selects advanced.
-                        if (sFirst[1].ToLower().Contains("simple"))
+                        if (sKeyValue[1].ToLower().Contains("simple"))
                         {
                             mCPUFanUserConfigurationDefaultMode = FanModeName.Simple;
                             mCPUSimpleModeCheck = true;
@@ -1950,9 +1950,9 @@ namespace FanSetting
                             mCPUSimpleModeCheck = false;
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanVGACurrentMode".ToLower() && !bFromImportFile)
+                    else if (sKeyValue[0].ToLower() == "FanVGACurrentMode".ToLower() && !bFromImportFile)
                     {
-                        if (sFirst[1].ToLower().Contains("simple"))
+                        if (sKeyValue[1].ToLower().Contains("simple"))
                         {
                             mVGAFanUserConfigurationDefaultMode = FanModeName.Simple;
                             mVGASimpleModeCheck = true;
@@ -1963,57 +1963,57 @@ namespace FanSetting
                             mVGASimpleModeCheck = false;
                         }
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT1PercentageBase".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT1PercentageBase".ToLower())
                     {
                         // Keys are compared whole, so "FanCPUT1PercentageBase" never matches the
                         // "FanCPUT1Percentage" branch. Base values are taken even on import, so
                         // importing a file that has *Base lines replaces the factory base held in
                         // memory.
-                        CPUFanSpeedBase[0] = ConvertInt32(sFirst[1]);
+                        CPUFanSpeedBase[0] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT2PercentageBase".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT2PercentageBase".ToLower())
                     {
-                        CPUFanSpeedBase[1] = ConvertInt32(sFirst[1]);
+                        CPUFanSpeedBase[1] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT3PercentageBase".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT3PercentageBase".ToLower())
                     {
-                        CPUFanSpeedBase[2] = ConvertInt32(sFirst[1]);
+                        CPUFanSpeedBase[2] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT4PercentageBase".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT4PercentageBase".ToLower())
                     {
-                        CPUFanSpeedBase[3] = ConvertInt32(sFirst[1]);
+                        CPUFanSpeedBase[3] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT5PercentageBase".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT5PercentageBase".ToLower())
                     {
-                        CPUFanSpeedBase[4] = ConvertInt32(sFirst[1]);
+                        CPUFanSpeedBase[4] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanCPUT6PercentageBase".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanCPUT6PercentageBase".ToLower())
                     {
-                        CPUFanSpeedBase[5] = ConvertInt32(sFirst[1]);
+                        CPUFanSpeedBase[5] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT1PercentageBase".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT1PercentageBase".ToLower())
                     {
-                        VGAFanSpeedBase[0] = ConvertInt32(sFirst[1]);
+                        VGAFanSpeedBase[0] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT2PercentageBase".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT2PercentageBase".ToLower())
                     {
-                        VGAFanSpeedBase[1] = ConvertInt32(sFirst[1]);
+                        VGAFanSpeedBase[1] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT3PercentageBase".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT3PercentageBase".ToLower())
                     {
-                        VGAFanSpeedBase[2] = ConvertInt32(sFirst[1]);
+                        VGAFanSpeedBase[2] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT4PercentageBase".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT4PercentageBase".ToLower())
                     {
-                        VGAFanSpeedBase[3] = ConvertInt32(sFirst[1]);
+                        VGAFanSpeedBase[3] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT5PercentageBase".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT5PercentageBase".ToLower())
                     {
-                        VGAFanSpeedBase[4] = ConvertInt32(sFirst[1]);
+                        VGAFanSpeedBase[4] = ConvertInt32(sKeyValue[1]);
                     }
-                    else if (sFirst[0].ToLower() == "FanVGAT6PercentageBase".ToLower())
+                    else if (sKeyValue[0].ToLower() == "FanVGAT6PercentageBase".ToLower())
                     {
-                        VGAFanSpeedBase[5] = ConvertInt32(sFirst[1]);
+                        VGAFanSpeedBase[5] = ConvertInt32(sKeyValue[1]);
                     }
                 }
             }
@@ -3424,12 +3424,12 @@ namespace FanSetting
 
         private void PrintECValues()
         {
-            ManagementObjectSearcher mos1 = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM PELRAVEL_CPU");
-            ManagementObjectSearcher mos2 = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM PELRAVEL_VGA");
+            ManagementObjectSearcher cpuSearcher = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM PELRAVEL_CPU");
+            ManagementObjectSearcher vgaSearcher = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM PELRAVEL_VGA");
             int index = 0;
             string message = "";
 
-            foreach (ManagementObject mo in mos1.Get())
+            foreach (ManagementObject mo in cpuSearcher.Get())
             {
                 switch (index)
                 {
@@ -3448,7 +3448,7 @@ namespace FanSetting
             index = 0;
             message = "";
 
-            foreach (ManagementObject mo in mos2.Get())
+            foreach (ManagementObject mo in vgaSearcher.Get())
             {
                 switch (index)
                 {
