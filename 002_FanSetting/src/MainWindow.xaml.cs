@@ -460,7 +460,7 @@ namespace FanSetting
         /// </summary>
         private void SizeChange()
         {
-            double screenHeight, screenWidth, testWidth, testHeight, dWidth, dHeight;
+            double screenHeight, screenWidth, testWidth, testHeight;
 
             double WidthRatio;
             double HeightRatio;
@@ -879,7 +879,7 @@ namespace FanSetting
 
             try
             {
-                string[] sContent = (string[])File.ReadAllLines(m_sFirstTimeExecuteGeneratedFile);
+                string[] sContent = File.ReadAllLines(m_sFirstTimeExecuteGeneratedFile);
 
                 foreach (string s in sContent)
                 {
@@ -1288,7 +1288,7 @@ namespace FanSetting
         {
             if (fanType == FanTypeName.CPU)
             {
-                string[] lines = (string[])File.ReadAllLines(sUserConfigurationFile);
+                string[] lines = File.ReadAllLines(sUserConfigurationFile);
 
                 int[] DefinedCPUFanSpeed = new int[6];
                 double dCPUSimpleValue = 0.0d;
@@ -1346,27 +1346,27 @@ namespace FanSetting
                         switch (index)
                         {
                             case FanCPUT1Percentage:
-                                queryObj.SetPropertyValue("CPU", Math.Floor(Convert.ToDouble(CPUFanSpeedBase[0] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("CPU", Math.Floor(CPUFanSpeedBase[0] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanCPUT2Percentage:
-                                queryObj.SetPropertyValue("CPU", Math.Floor(Convert.ToDouble(CPUFanSpeedBase[1] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("CPU", Math.Floor(CPUFanSpeedBase[1] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanCPUT3Percentage:
-                                queryObj.SetPropertyValue("CPU", Math.Floor(Convert.ToDouble(CPUFanSpeedBase[2] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("CPU", Math.Floor(CPUFanSpeedBase[2] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanCPUT4Percentage:
-                                queryObj.SetPropertyValue("CPU", Math.Floor(Convert.ToDouble(CPUFanSpeedBase[3] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("CPU", Math.Floor(CPUFanSpeedBase[3] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanCPUT5Percentage:
-                                queryObj.SetPropertyValue("CPU", Math.Floor(Convert.ToDouble(CPUFanSpeedBase[4] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("CPU", Math.Floor(CPUFanSpeedBase[4] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanCPUT6Percentage:
-                                queryObj.SetPropertyValue("CPU", Math.Floor(Convert.ToDouble(CPUFanSpeedBase[5] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("CPU", Math.Floor(CPUFanSpeedBase[5] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                         }
@@ -1414,7 +1414,7 @@ namespace FanSetting
             }
             else
             {
-                string[] lines = (string[])File.ReadAllLines(sUserConfigurationFile);
+                string[] lines = File.ReadAllLines(sUserConfigurationFile);
 
                 int[] DefinedVGAFanSpeed = new int[6];
                 double dVGASimpleValue = 0.0d;
@@ -1466,27 +1466,27 @@ namespace FanSetting
                         switch (index)
                         {
                             case FanVGAT1Percentage:
-                                queryObj.SetPropertyValue("VGA", Math.Floor(Convert.ToDouble(VGAFanSpeedBase[0] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("VGA", Math.Floor(VGAFanSpeedBase[0] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanVGAT2Percentage:
-                                queryObj.SetPropertyValue("VGA", Math.Floor(Convert.ToDouble(VGAFanSpeedBase[1] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("VGA", Math.Floor(VGAFanSpeedBase[1] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanVGAT3Percentage:
-                                queryObj.SetPropertyValue("VGA", Math.Floor(Convert.ToDouble(VGAFanSpeedBase[2] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("VGA", Math.Floor(VGAFanSpeedBase[2] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanVGAT4Percentage:
-                                queryObj.SetPropertyValue("VGA", Math.Floor(Convert.ToDouble(VGAFanSpeedBase[3] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("VGA", Math.Floor(VGAFanSpeedBase[3] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanVGAT5Percentage:
-                                queryObj.SetPropertyValue("VGA", Math.Floor(Convert.ToDouble(VGAFanSpeedBase[4] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("VGA", Math.Floor(VGAFanSpeedBase[4] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanVGAT6Percentage:
-                                queryObj.SetPropertyValue("VGA", Math.Floor(Convert.ToDouble(VGAFanSpeedBase[5] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("VGA", Math.Floor(VGAFanSpeedBase[5] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                         }
@@ -1555,27 +1555,27 @@ namespace FanSetting
                         switch (index)
                         {
                             case FanCPUT1Percentage:
-                                queryObj.SetPropertyValue("CPU", Math.Floor(Convert.ToDouble(CPUFanSpeedBase[0] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("CPU", Math.Floor(CPUFanSpeedBase[0] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanCPUT2Percentage:
-                                queryObj.SetPropertyValue("CPU", Math.Floor(Convert.ToDouble(CPUFanSpeedBase[1] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("CPU", Math.Floor(CPUFanSpeedBase[1] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanCPUT3Percentage:
-                                queryObj.SetPropertyValue("CPU", Math.Floor(Convert.ToDouble(CPUFanSpeedBase[2] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("CPU", Math.Floor(CPUFanSpeedBase[2] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanCPUT4Percentage:
-                                queryObj.SetPropertyValue("CPU", Math.Floor(Convert.ToDouble(CPUFanSpeedBase[3] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("CPU", Math.Floor(CPUFanSpeedBase[3] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanCPUT5Percentage:
-                                queryObj.SetPropertyValue("CPU", Math.Floor(Convert.ToDouble(CPUFanSpeedBase[4] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("CPU", Math.Floor(CPUFanSpeedBase[4] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanCPUT6Percentage:
-                                queryObj.SetPropertyValue("CPU", Math.Floor(Convert.ToDouble(CPUFanSpeedBase[5] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("CPU", Math.Floor(CPUFanSpeedBase[5] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                         }
@@ -1649,27 +1649,27 @@ namespace FanSetting
                         switch (index)
                         {
                             case FanVGAT1Percentage:
-                                queryObj.SetPropertyValue("VGA", Math.Floor(Convert.ToDouble(VGAFanSpeedBase[0] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("VGA", Math.Floor(VGAFanSpeedBase[0] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanVGAT2Percentage:
-                                queryObj.SetPropertyValue("VGA", Math.Floor(Convert.ToDouble(VGAFanSpeedBase[1] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("VGA", Math.Floor(VGAFanSpeedBase[1] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanVGAT3Percentage:
-                                queryObj.SetPropertyValue("VGA", Math.Floor(Convert.ToDouble(VGAFanSpeedBase[2] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("VGA", Math.Floor(VGAFanSpeedBase[2] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanVGAT4Percentage:
-                                queryObj.SetPropertyValue("VGA", Math.Floor(Convert.ToDouble(VGAFanSpeedBase[3] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("VGA", Math.Floor(VGAFanSpeedBase[3] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanVGAT5Percentage:
-                                queryObj.SetPropertyValue("VGA", Math.Floor(Convert.ToDouble(VGAFanSpeedBase[4] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("VGA", Math.Floor(VGAFanSpeedBase[4] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                             case FanVGAT6Percentage:
-                                queryObj.SetPropertyValue("VGA", Math.Floor(Convert.ToDouble(VGAFanSpeedBase[5] * dTempPercent)).ToString());
+                                queryObj.SetPropertyValue("VGA", Math.Floor(VGAFanSpeedBase[5] * dTempPercent).ToString());
                                 queryObj.Put();
                                 break;
                         }
@@ -1736,9 +1736,7 @@ namespace FanSetting
         /// </summary>
         private bool NeedToApply()
         {
-            double CPUValue = sliderCPU.Value;
-
-            if (CPUValue.ToString() != sliderCPU.Tag.ToString())
+            if (sliderCPU.Value.ToString() != sliderCPU.Tag.ToString())
             {
                 return true;
             }
@@ -1819,7 +1817,7 @@ namespace FanSetting
                 // A read failure is reported and the method still goes on below. The mode buttons
                 // are then redrawn and, when not importing, the firmware is written from whatever
                 // values are already in memory.
-                string[] lines = (string[])File.ReadAllLines(sUserConfigurationFile);
+                string[] lines = File.ReadAllLines(sUserConfigurationFile);
 
                 foreach (string line in lines)
                 {
@@ -2128,7 +2126,7 @@ namespace FanSetting
 
                 // The *Base lines are rebuilt from the factory file on every save rather than
                 // carried over, so the saved base always equals the factory table.
-                string[] sContent = (string[])File.ReadAllLines(m_sFirstTimeExecuteGeneratedFile);
+                string[] sContent = File.ReadAllLines(m_sFirstTimeExecuteGeneratedFile);
 
                 foreach (string s in sContent)
                 {
@@ -2201,10 +2199,6 @@ namespace FanSetting
         /// </summary>
         private bool ValidateAdvancedModeSettingPass()
         {
-            System.Windows.Controls.ToolTip oTip = new System.Windows.Controls.ToolTip();
-
-            oTip.Content = "Test Tip";
-
             if (mCurrentFan == FanTypeName.CPU)
             {
                 if (!PassValidationRules(txtFanCPUT1.Text))
@@ -3391,7 +3385,7 @@ namespace FanSetting
 
                     if (File.Exists(m_sFirstTimeExecuteGeneratedFile))
                     {
-                        string[] lines = (string[])File.ReadAllLines(m_sFirstTimeExecuteGeneratedFile);
+                        string[] lines = File.ReadAllLines(m_sFirstTimeExecuteGeneratedFile);
 
                         foreach (string str in lines)
                         {
@@ -3409,7 +3403,7 @@ namespace FanSetting
 
                     if (File.Exists(m_sUserFanSpeedConfigurationFile))
                     {
-                        string[] lines = (string[])File.ReadAllLines(m_sUserFanSpeedConfigurationFile);
+                        string[] lines = File.ReadAllLines(m_sUserFanSpeedConfigurationFile);
 
                         foreach (string str in lines)
                         {
